@@ -1,0 +1,16 @@
+using UnityEngine;
+
+public partial class Bullet : MonoBehaviour
+{
+    public Bullet() : base()
+    {
+        damage = 1;
+        speed = 10f;
+    }
+
+    // 初速度
+    private void Start()
+    {
+        body.velocity = transform.forward * speed;
+    }
+}

@@ -1,0 +1,92 @@
+using UnityEngine;
+using UnityEngine.SceneManagement;
+
+public partial class Gameplay : MonoBehaviour
+{
+    public Gameplay() : base()
+    {
+        maxLevelSize = 145f;
+        maxTime = 2f;
+    }
+
+    private void Update()
+    {
+        // 遷移時間カウント
+        if (result > 0 && time < maxTime)
+        {
+            time += Time.deltaTime;
+            if (time >= maxTime)
+            {
+                if (result == 1 && !win.gameObject.activeSelf) win.gameObject.SetActive(true);
+                if (result == 2 && !over.gameObject.activeSelf) over.gameObject.SetActive(true);
+            }
+        }
+
+        // NPCがステージの最後を超えたら勝ち
+        if (NPC.transform.position.x > maxLevelSize && result == 0)
+        {
+            // ワープSE
+            Audio.instance.PlayAt(9);
+
+            NPC.Stop();
+            avatar.Stop();
+            heart.SetActive(true);
+            result = 1;
+        }
+    }
+
+    /// <summary>
+    /// ライフゲージの更新
+    /// </summary>
+    public void RefreshLifeGauge()
+    {
+        // HPの割合でスケール
+        lifeGauge.localScale = new Vector3((float)NPC.HP / (float)NPC.maxHP, 1f, 1f);
+    }
+
+
+    /// <summary>
+    /// ゲームオーバー
+    /// </summary>
+    public void GameOver()
+    {
+        avatar.Stop();
+        for (int i = 0; i < gens.Length; i++)
+        {
+            gens[i].Stop();
+        }
+
+        result = 2;
+    }
+
+
+
+    public void FadeBack()
+    {
+        next = true;
+        FadeOut();
+    }
+
+    public void FadeAndReplay()
+    {
+        FadeOut();
+    }
+
+
+    public void GoNext()
+    {
+        SceneManager.LoadScene(next ? "level_select" : "gameplay");
+    }
+
+    public void TogglePause()
+    {
+        Time.timeScale = Time.timeScale == 1f ? 0 : 1;
+    }
+
+    void FadeOut()
+    {
+        veil.maxTime = 0.5f;
+        veil.fadeOut = true;
+        veil.gameObject.SetActive(true);
+    }
+}

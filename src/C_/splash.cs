@@ -1,0 +1,27 @@
+using UnityEngine;
+using UnityEngine.SceneManagement;
+
+public partial class Splash : MonoBehaviour
+{
+    public Splash() : base()
+    {
+        maxTime = 2f;
+    }
+
+    private void Update()
+    {
+        time += Time.deltaTime;
+
+        // 時間が経つとタイトルへ
+        if (time > maxTime && !veil.fadeOut)
+        {
+            veil.fadeOut = true;
+            veil.gameObject.SetActive(true);
+        }
+    }
+
+    public void GotoTitle()
+    {
+        SceneManager.LoadScene("title");
+    }
+}
