@@ -3,6 +3,9 @@ using UnityEngine;
 // コンポーネントを追加したら、SEを順に登録
 public partial class Audio : MonoBehaviour
 {
+    public AudioSource[] channels;
+    static Audio _instance;
+
     // 静的変数でコンポーネントを参照できるようにする
     public static Audio instance { get { return _instance; } }
 

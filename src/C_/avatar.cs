@@ -3,6 +3,20 @@ using UnityEngine.InputSystem;
 
 public partial class Avatar : MonoBehaviour
 {
+    public float maxNPCDistance, jumpElapTime;
+    float jumpTime, jumpAmount;
+    public Vector2 velocity, fastVelocity;
+    Vector2 forward;
+    public Animator jumpAnimator;
+    public SpriteRenderer render;
+    public PlayerInput input;
+    public NPC NPC;
+    public Rigidbody2D body;
+    public GameObject running, jumping;
+    Transform plat;
+    bool respawned, jump;
+    int colCount;
+
     public Avatar() : base()
     {
         maxNPCDistance = 3f;

@@ -2,6 +2,11 @@ using UnityEngine;
 
 public partial class Bouncer : MonoBehaviour
 {
+    public float maxTime, maxHeight;
+    float time, height;
+    public bool randomizeStart, useEaseOut;
+    Vector3 startPosition, position;
+
     public Bouncer() : base()
     {
         maxTime = 1f;

@@ -2,6 +2,10 @@ using UnityEngine;
 
 public partial class Bullet : MonoBehaviour
 {
+    public int damage;
+    public float speed;
+    public Rigidbody2D body;
+
     public Bullet() : base()
     {
         damage = 1;

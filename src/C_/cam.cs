@@ -2,6 +2,10 @@ using UnityEngine;
 
 public partial class Cam : MonoBehaviour
 {
+    public float minY;
+    float targetDistance;
+    public Transform target;
+
     public Cam() : base()
     {
         minY = -1.3f;

@@ -3,6 +3,17 @@ using UnityEngine.SceneManagement;
 
 public partial class Gameplay : MonoBehaviour
 {
+    public float maxLevelSize, maxTime;
+    float time;
+    int result; // 0: プレイ中 1: クリア 2: ゲームオーバー
+    bool next;
+    public NPC NPC;
+    public Avatar avatar;
+    public GameObject heart, win, over;
+    public Transform lifeGauge;
+    Gen[] gens;
+    public Veil veil;
+
     public Gameplay() : base()
     {
         maxLevelSize = 145f;

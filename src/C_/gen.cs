@@ -2,6 +2,11 @@ using UnityEngine;
 
 public partial class Gen : MonoBehaviour
 {
+    public float forwardDistance, spawnRate;
+    float spawnTime;
+    public Transform target, container;
+    public Bullet bullet;
+
     public Gen() : base()
     {
         forwardDistance = 1f;

@@ -2,6 +2,11 @@ using UnityEngine;
 
 public partial class LevelGen : MonoBehaviour
 {
+    public int maxPlatGroupSize, maxEnemyGroupSize;
+    public float minGapSize, maxGapSize, minEnemyGapSize, maxEnemyGapSize, maxLevelSize, bossRoomSize;
+    public Plat[] plats;
+    public Gen[] enemies;
+
     public LevelGen() : base()
     {
         maxPlatGroupSize = 10;

@@ -3,6 +3,9 @@ using UnityEngine.SceneManagement;
 
 public partial class LevelSelect : MonoBehaviour
 {
+    public Veil veil;
+    bool next;
+
     public void FadeToTitle()
     {
         FadeOut();

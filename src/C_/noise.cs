@@ -2,6 +2,9 @@ using UnityEngine;
 
 public partial class Noise : MonoBehaviour
 {
+    public float maxTime;
+    float time;
+
     public Noise() : base()
     {
         maxTime = 0.2f;

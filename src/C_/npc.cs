@@ -1,7 +1,21 @@
 using UnityEngine;
+using UnityEngine.Events;
 
 public partial class NPC : MonoBehaviour
 {
+    public Vector2 velocity;
+    Vector2 forward;
+    public int HP, maxHP;
+    int colCount;
+    public float jumpElapTime, maxDamageTime;
+    float damageTime, jumpTime, jumpAmount;
+    public SpriteRenderer render;
+    public Rigidbody2D body;
+    public GameObject running, jumping, dying, idle;
+    Transform plat;
+    bool jump;
+    public UnityEvent OnDamage, OnDeath;
+
     public NPC() : base()
     {
         velocity = Vector2.zero;

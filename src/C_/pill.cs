@@ -1,7 +1,14 @@
 using UnityEngine;
+using UnityEngine.Events;
 
 public partial class Pill : MonoBehaviour
 {
+    public float minY;
+    bool detached;
+    public Bouncer bouncer;
+    public Rigidbody2D body;
+    public UnityEvent OnCured;
+
     public Pill() : base()
     {
         minY = 1.45f;

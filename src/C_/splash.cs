@@ -3,6 +3,10 @@ using UnityEngine.SceneManagement;
 
 public partial class Splash : MonoBehaviour
 {
+    public float maxTime;
+    float time;
+    public Veil veil;
+
     public Splash() : base()
     {
         maxTime = 2f;

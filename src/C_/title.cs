@@ -3,6 +3,8 @@ using UnityEngine.SceneManagement;
 
 public partial class Title : MonoBehaviour
 {
+    public Veil veil;
+
     public void FadeOut()
     {
         veil.maxTime = 0.5f;

@@ -1,8 +1,15 @@
 using UnityEngine;
+using UnityEngine.Events;
 using UnityEngine.UI;
 
 public partial class Veil : MonoBehaviour
 {
+    public float maxTime;
+    float time;
+    public bool fadeOut;
+    public Image image;
+    public UnityEvent OnFadeOut;
+
     public Veil() : base()
     {
         maxTime = 1f;
