@@ -20,6 +20,12 @@ public partial class Gameplay : MonoBehaviour
         maxTime = 2f;
     }
 
+    private void Start()
+    {
+        // レベル生成で作られた敵を記憶
+        gens = FindObjectsOfType<Gen>();
+    }
+
     private void Update()
     {
         // 遷移時間カウント
