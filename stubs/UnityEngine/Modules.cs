@@ -53,8 +53,8 @@ namespace UnityEngine.SceneManagement
         // ホストがシーンごとに組み立てる処理を登録
         public static void Register(string name, Action builder) { builders[name] = builder; }
 
-        // フレームの終わりに読み込む
-        public static void LoadScene(string name) { next = name; }
+        // フレームの終わりに読み込む。同じフレームでは最初の要求
+        public static void LoadScene(string name) { next = next ?? name; }
 
         internal static void Load()
         {
