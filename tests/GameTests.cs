@@ -145,8 +145,11 @@ public class GameTests
         Assert.InRange(Npc.HP, 1, 99);
         Assert.Equal(Npc.HP / 100f, Host.gameplay.lifeGauge.localScale.x, 3);
 
-        Npc.HP = 1;
+        // 被弾で HP は 0 より下にならず、倒れる
+        foreach (Bullet b in All<Bullet>().Concat(All<Gen>().Select(g => g.bullet))) b.damage = 5;
+        Npc.HP = 3;
         Assert.Contains("sound death", Until(() => Npc.dying.activeSelf));
+        Assert.Equal(0, Npc.HP);
         float x = Player.transform.position.x;
         Assert.All(All<Gen>(), g => Assert.False(g.enabled));
         Run("wait 1.9");
@@ -289,16 +292,8 @@ public class GameTests
     }
 
     [Fact]
-    public void NpcHpStopsAtZeroAndADyingNpcIsNotHurt()
+    public void ADyingNpcIsNotHurt()
     {
-        Load("gameplay", 2);
-        Run("move -0.2", "wait 10");
-        foreach (Bullet b in All<Bullet>().Concat(All<Gen>().Select(g => g.bullet))) b.damage = 5;
-        Npc.HP = 3;
-        Assert.Contains("sound death", Until(() => Npc.dying.activeSelf));
-        Assert.Equal(0, Npc.HP);
-
-        // 死亡中の NPC は被弾しない
         Load("gameplay", 2);
         Run("move -0.2", "wait 20");
         Npc.dying.SetActive(true);

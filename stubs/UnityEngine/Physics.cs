@@ -23,10 +23,9 @@ namespace UnityEngine
     public class BoxCollider2D : Collider2D
     {
         public Vector2 size = new Vector2(1f, 1f);
-        public Vector2 offset;
 
-        internal float X => transform.position.x + offset.x;
-        internal float Y => transform.position.y + offset.y;
+        internal float X => transform.position.x;
+        internal float Y => transform.position.y;
 
         internal bool Overlaps(BoxCollider2D o) =>
             Mathf.Abs(X - o.X) < (size.x + o.size.x) / 2f && Mathf.Abs(Y - o.Y) < (size.y + o.size.y) / 2f;
