@@ -99,7 +99,10 @@ public class GameTests
     public void NpcRunsIsLaunchedAndComesBackAfterFalling()
     {
         Load("gameplay");
-        Assert.Contains("sound launch", Run("wait 12"));
+        Run("wait 1");
+        // 平らな足場では決めた速さで右へ走る
+        Assert.Equal(Npc.velocity.x, Npc.body.velocity.x, 3);
+        Assert.Contains("sound launch", Run("wait 11"));
         Assert.True(Npc.transform.position.x > 15f);
 
         Npc.transform.position = new Vector3(Npc.transform.position.x, -3.1f, 0f);
@@ -114,6 +117,7 @@ public class GameTests
     {
         Load("gameplay");
         Run("wait 2");
+        Assert.Equal(Player.velocity.x, Player.body.velocity.x, 3);
         float lead = Player.transform.position.x - Npc.transform.position.x;
         Run("move -1", "wait 0.5");
         Assert.True(Player.transform.position.x - Npc.transform.position.x < lead - 0.5f);

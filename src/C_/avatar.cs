@@ -128,7 +128,7 @@ public partial class Avatar : MonoBehaviour
             plat = col.collider.transform;
 
             // 進行方向を調整、ローテーション方向は左回転
-            forward = Rotate(col.GetContact(0).normal, -90f);
+            forward = Rotate(col.GetContact(0).normal, -90f * Mathf.Deg2Rad);
 
             // ジャンプ状態でないときの重力
             body.gravityScale = 4f;
