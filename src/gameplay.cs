@@ -58,7 +58,7 @@ public partial class Gameplay : MonoBehaviour
     public void RefreshLifeGauge()
     {
         // HPの割合でスケール
-        lifeGauge.localScale = new Vector3((float)NPC.HP / (float)NPC.maxHP, 1f, 1f);
+        lifeGauge.localScale = new Vector3((float)NPC.HP / NPC.maxHP, 1f, 1f);
     }
 
 
