@@ -153,7 +153,7 @@ namespace UnityEngine
             get => new Vector3(0f, 0f, angle);
             set
             {
-                float a = (value.z - angle) * (float)Math.PI / 180f;
+                float a = (value.z - angle) * Mathf.Deg2Rad;
                 angle = value.z;
                 foreach (var c in children)
                 {
